@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using KNmBelravikBD;
 
-// Does a COM client's part: Example SERVER SERVICE USER, such as Example localhost:8734 KNmBelravikWCF ana
+// Does a COM client's part: Example SERVER SERVICE USER, such as Example 127.0.0.1:8734 KNmBelravikWCF ana
 class Program
 {
     static void Main(string[] args)
