@@ -323,8 +323,7 @@ namespace KNmBelravikBD
 
             // A new channel is created on each call, and the previous one is dropped without being
             // closed.
-            var service = new ServiceWrapper<IKNmBelravikWCF>(valueA, valueB);
-            com = service.Channel;
+            com = new ServiceWrapper<IKNmBelravikWCF>(valueA, valueB).Channel;
 
         }
 
@@ -339,10 +338,8 @@ namespace KNmBelravikBD
                 // Stored before the call so a later reconnect reuses this login data, even if this
                 // attempt fails.
                 g_data_in = p_data_in;
-                object[] pData;
-                pData = (object[])p_data_in;
                 object[] pDataOut;
-                int response = com.ProgramLogin(pData, out pDataOut, out p_txtError);
+                int response = com.ProgramLogin((object[])p_data_in, out pDataOut, out p_txtError);
                 p_data_out = pDataOut;
                 return response;
 
@@ -484,9 +481,8 @@ namespace KNmBelravikBD
         {
             try
             {
-                object[] _parray = (object[])pArrPrograma;
                 object[] pDataOut;
-                com.BuscarPathProgramaArreglo(_parray, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
                 pDataOUT = pDataOut;
 
             }
@@ -516,10 +512,7 @@ namespace KNmBelravikBD
         {
             try
             {
-                object[] pData;
-                pData = (object[])pDataIN;
-                int response = com.GenerarRMT(pData);
-                return response;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -547,9 +540,7 @@ namespace KNmBelravikBD
         {
             try
             {
-                object[] pData;
-                pData = (object[])pDataIN;
-                com.AsignaEmpresa(pData);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -574,10 +565,8 @@ namespace KNmBelravikBD
         {
             try
             {
-                object[] pData;
-                pData = (object[])pDataIN;
                 object[] pDataOut;
-                int response = com.EjecutarSQL(pData, out pDataOut, out pStError);
+                int response = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return response;
 
@@ -592,10 +581,8 @@ namespace KNmBelravikBD
                 InicializaServer();
                 // Retry after a reconnect, repeating the cast and call. A failure inside this
                 // handler propagates unwrapped.
-                object[] pData;
-                pData = (object[])pDataIN;
                 object[] pDataOut;
-                int response = com.EjecutarSQL(pData, out pDataOut, out pStError);
+                int response = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return response;
             }
@@ -603,10 +590,8 @@ namespace KNmBelravikBD
             {
                 //attempt in case the connection has timed out 
                 InicializaServer();
-                object[] pData;
-                pData = (object[])pDataIN;
                 object[] pDataOut;
-                int response = com.EjecutarSQL(pData, out pDataOut, out pStError);
+                int response = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return response;
             }
@@ -621,10 +606,8 @@ namespace KNmBelravikBD
         {
             try
             {
-                object[] pData;
-                pData = (object[])pDataIn;
                 object[] pDataOutWSDL;
-                int response = com.Procesar(pData, out pDataOutWSDL, out pStError);
+                int response = com.Procesar((object[])pDataIn, out pDataOutWSDL, out pStError);
                 pDataOut = pDataOutWSDL;
                 return response;
             }
