@@ -40,8 +40,8 @@ namespace KNmBelravikBD
         /// Endpoint values kept from Set_Appserver so a reconnect can rebuild the channel with
         /// them.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_service;
 
 
         public KNmBelravik()
@@ -307,7 +307,7 @@ namespace KNmBelravikBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             // If ProgramLogin was never called, the stored login input is null and the login is
             // sent with no data.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -316,14 +316,14 @@ namespace KNmBelravikBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
 
             // A new channel is created on each call, and the previous one is dropped without being
             // closed.
-            com = new ServiceWrapper<IKNmBelravikWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmBelravikWCF>(server, service).Channel;
 
         }
 
