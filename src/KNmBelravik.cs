@@ -303,7 +303,7 @@ namespace KNmBelravikBD
 
         /// <summary>
         /// Rebuilds the channel and logs in again with the last login data. A login result of 1 is
-        /// treated as failure and raised with the server's error text.
+        /// treated as failure and raised with the login's error text.
         /// </summary>
         private void InicializaServer()
         {
@@ -350,19 +350,18 @@ namespace KNmBelravikBD
             }
             catch (CommunicationException ex)
             {
-                // Connection failures during login are not raised. They return 0 with the message
-                // and a placeholder output of 0. InicializaServer checks only for 1, so this
-                // counts as success there.
+                // Connection failures during login are not raised. They return 1, a failed login,
+                // with the message and a placeholder output of 0.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
 
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -617,8 +616,8 @@ namespace KNmBelravikBD
             }
             catch (CommunicationException ex)
             {
-                // Like ProgramLogin, connection failures return 0 with the message in pStError
-                // instead of raising a COM error.
+                // Connection failures return 0 with the message in pStError instead of raising a
+                // COM error.
                 pDataOut=0;
                 pStError = ex.Message;
                 return 0;

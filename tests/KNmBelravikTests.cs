@@ -182,7 +182,7 @@ public class KNmBelravikTests : IDisposable
     }
 
     [Fact]
-    public void LostConnectionFailsGenericAndAnswersLoginAndProcesarWithTheError()
+    public void LostConnectionFailsGenericAndLoginAndAnswersProcesarWithTheError()
     {
         Connect("ana");
         RestartHost();
@@ -191,7 +191,7 @@ public class KNmBelravikTests : IDisposable
 
         Connect("ana");
         RestartHost();
-        Assert.Equal(0, client.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
+        Assert.Equal(1, client.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
         Assert.NotEmpty(error);
 
         Connect("ana");
