@@ -79,12 +79,10 @@ namespace KNmBelravikBD
             }
             catch (TimeoutException ex)
             {
-                //attempt in case the connection has timed out
+                // The server may already have applied the updates, so they are not sent again on
+                // the new channel: the timeout is reported.
                 InicializaServer();
-                object camposret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref  OwnerData);
-
-                if (camposret == null) return DBNull.Value;
-                else return camposret;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -587,12 +585,10 @@ namespace KNmBelravikBD
             }
             catch (TimeoutException ex)
             {
-                //attempt in case the connection has timed out 
+                // The server may already have run the statement, so it is not run again on the new
+                // channel: the timeout is reported.
                 InicializaServer();
-                object[] pDataOut;
-                int response = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
-                return response;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -134,6 +134,26 @@ public class KNmBelravikTests : IDisposable
         Assert.Equal(1, recsOut);
     }
 
+    // The server may have run a call that timed out: updates and SQL are reported, not sent again.
+    [Fact]
+    public void TimedOutUpdateOrSqlIsReportedAndNotSentAgain()
+    {
+        Connect("ana");
+        int errorCount;
+        object ownerData = "";
+        RestartHost();
+        var lines = ServerLines(() =>
+        {
+            Assert.Throws<COMException>(() => client.AS_ApplyUpdates(provider, new byte[] { 1 }, -1, out errorCount, ref ownerData));
+            RestartHost();
+            Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "update" }, out dataOut, out error));
+        });
+
+        Assert.DoesNotContain("AS_ApplyUpdates", lines);
+        Assert.DoesNotContain("EjecutarSQL", lines);
+        Assert.Equal(0, client.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
+    }
+
     [Fact]
     public void ServerFaultComesBackAsComError()
     {
