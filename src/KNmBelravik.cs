@@ -18,8 +18,8 @@ namespace KNmBelravikBD
     public class KNmBelravik : IKNmBelravik, Midas.IAppServer, IDisposable
     {
         /// <summary>
-        /// Session channel created by Set_Appserver. It is replaced on each reconnect, and Dispose
-        /// closes only the current one.
+        /// Session channel created by Set_Appserver. It is replaced on each reconnect, the previous
+        /// one being aborted, and Dispose closes the current one.
         /// </summary>
         private KNmBelravikBD.ServiceReference.IKNmBelravikWCF com;
         /// <summary>
@@ -319,8 +319,8 @@ namespace KNmBelravikBD
             g_server = server;
             g_service = service;
 
-            // A new channel is created on each call, and the previous one is dropped without being
-            // closed.
+            // A new channel is created on each call, and the previous one is aborted.
+            if (com != null) ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKNmBelravikWCF>(server, service).Channel;
 
         }
